@@ -1,0 +1,13 @@
+namespace WindowsInitiate
+{
+	/// <summary>
+	/// Cloning strategy, paired with CMode in CloneType.
+	/// </summary>
+	public enum CType
+	{
+		Default,
+		Simple,
+		Advance,
+		DamageHead
+	}
+}

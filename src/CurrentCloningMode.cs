@@ -1,0 +1,12 @@
+namespace WindowsInitiate
+{
+	/// <summary>
+	/// Selects the normal, jump-range or bad-sector pass.
+	/// </summary>
+	public enum CurrentCloningMode
+	{
+		RunNormalCloning,
+		RunJumpCloning,
+		RunBadSectorCloning
+	}
+}

@@ -1,0 +1,14 @@
+namespace WindowsInitiate
+{
+	/// <summary>
+	/// The default value is HardDrive, not None.
+	/// </summary>
+	public enum DevicesType
+	{
+		HardDrive,
+		FloppyDrive,
+		DigitalCamera,
+		File,
+		None
+	}
+}
