@@ -7,7 +7,7 @@ namespace WindowsInitiate
 	[StructLayout(LayoutKind.Sequential, Pack = 1)]
 	public struct GetFullDriveInfoForFile
 	{
-		public SourceDriveInfo SaveDriveInfo;
+		public FullDriveInfo SaveDriveInfo;
 
 		public PartitionInfo[] LogicalDrive;
 	}

@@ -564,7 +564,7 @@ namespace WindowsInitiate
                 string[] serialArray = splitDeviceId[arrayLen].Split('&');
                 int serialLen = serialArray[0].Length;
                 returnValue = serialArray[0];
-                for (int i = 0; i < serialArray.Length; i++)
+                for (int i = 1; i < serialArray.Length; i++)
                 {
                     if (serialLen < serialArray[i].Length || interfaceType != "USB")
                     {

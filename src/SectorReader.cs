@@ -529,7 +529,7 @@ namespace WindowsInitiate
                 hdi.TotalCylinders = pdg.Cylinders.ToString();
                 // Dividing by BytesPerSector leaves Cylinders * TracksPerCylinder *
                 // SectorsPerTrack.
-                hdi.TotalNumberOfSector = (pdg.BytesPerSector * pdg.Cylinders * pdg.SectorsPerTrack * pdg.TracksPerCylinder) / pdg.BytesPerSector;
+                hdi.TotalNumberOfSector = (long)((pdg.BytesPerSector * pdg.Cylinders * pdg.SectorsPerTrack * pdg.TracksPerCylinder) / pdg.BytesPerSector);
                 hdi.MediaType = pdg.MediaType.ToString();
                 hdi.BytesPerSector = pdg.BytesPerSector.ToString();
                 hdi.TracksPerCylinder = pdg.TracksPerCylinder.ToString();
@@ -568,7 +568,7 @@ namespace WindowsInitiate
                 DeviceIoControl(dh, FSConstants.IoctlDiskGetDriveGeometry, IntPtr.Zero, 0, ref pdg, (uint)Marshal.SizeOf(typeof(DiskGeometry)), ref pBytesReturned, IntPtr.Zero);
 
                 // The cast comes first so the whole product is computed in 64 bits.
-                return (long)pdg.BytesPerSector * pdg.Cylinders * pdg.SectorsPerTrack * pdg.TracksPerCylinder;
+                return (long)pdg.BytesPerSector * (long)pdg.Cylinders * pdg.SectorsPerTrack * pdg.TracksPerCylinder;
 
             }
             catch
@@ -609,8 +609,8 @@ namespace WindowsInitiate
             if (dh == -1)
                 return false;
             DeviceIoControl(dh, FSConstants.IoctlStorageGetDeviceNumber, IntPtr.Zero, 0, ref pmty1, (uint)Marshal.SizeOf(typeof(STORAGE_DEVICE_NUMBER)), ref bytesReturned, IntPtr.Zero);
-            partitionNumber = (int)pmty1.DeviceNumber;
-            driveNumber = (int)pmty1.PartitionNumber;
+            partitionNumber = (int)pmty1.PartitionNumber;
+            driveNumber = (int)pmty1.DeviceNumber;
             return true;
         }
 

@@ -58,7 +58,7 @@ namespace WindowsInitiate
 		}
 
 		/// <summary>
-		/// Layout is one SourceDriveInfo followed by every PartitionInfo. When read back, the
+		/// Layout is one FullDriveInfo followed by every PartitionInfo. When read back, the
 		/// partition count comes from the remaining length.
 		/// </summary>
 		public static byte[] StructureToByteArray(SaveFullDriveInfoForFile obj)
@@ -142,8 +142,8 @@ namespace WindowsInitiate
 			}
 			if (result.isLogInformation)
 			{
-				object tempObject3 = default(SaveLongReportVal);
-				int num4 = (int)result.sizeLogInformation * Marshal.SizeOf(typeof(SaveLongReportVal));
+				object tempObject3 = default(LogReport.SaveSectorRange);
+				int num4 = (int)result.sizeLogInformation * Marshal.SizeOf(typeof(LogReport.SaveSectorRange));
 				byte[] array3 = new byte[num4];
 				Buffer.BlockCopy(buffer, num, array3, 0, num4);
 				// The log section is last, so the offset is not advanced.
@@ -153,18 +153,18 @@ namespace WindowsInitiate
 		}
 
 		/// <summary>
-		/// Partition count is (buffer.Length minus the SourceDriveInfo size) divided by the
+		/// Partition count is (buffer.Length minus the FullDriveInfo size) divided by the
 		/// PartitionInfo size. A trailing partial record is ignored.
 		/// </summary>
 		public static GetFullDriveInfoForFile GetFullDriveInfoForFile(byte[] buffer)
 		{
 			GetFullDriveInfoForFile result = default(GetFullDriveInfoForFile);
-			int num = Marshal.SizeOf(typeof(SourceDriveInfo));
+			int num = Marshal.SizeOf(typeof(FullDriveInfo));
 			byte[] driveArray = new byte[num];
 			Buffer.BlockCopy(buffer, 0, driveArray, 0, num);
-			object obj = default(SourceDriveInfo);
+			object obj = default(FullDriveInfo);
 			StructToBuffer.ByteArrayToStructure(driveArray, ref obj);
-			result.SaveDriveInfo = (SourceDriveInfo)obj;
+			result.SaveDriveInfo = (FullDriveInfo)obj;
 			byte[] array = new byte[buffer.Length - num];
 			Buffer.BlockCopy(buffer, num, array, 0, array.Length);
 			result.LogicalDrive = StructToBuffer.GetLogicalDrive(array);

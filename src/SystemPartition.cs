@@ -97,7 +97,7 @@ namespace WindowsInitiate
                 if (_reg != null)
                     _reg = _reg.OpenSubKey("Microsoft\\Windows NT\\CurrentVersion", false);
                 if (_reg != null)
-                    _reg.GetValue("ProductName").ToString();
+                    _osName = _reg.GetValue("ProductName").ToString();
             }
             catch
             {
@@ -1538,7 +1538,7 @@ namespace WindowsInitiate
 
         #region GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, uint SectorCount)
 
-        private static void GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, uint SectorCount)
+        public static void GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, uint SectorCount)
         {
             // A null result string returns immediately and leaves the value unchanged.
             if (str == null) return;

@@ -153,9 +153,9 @@ namespace WindowsInitiate.FileSystem
             BS_fs_type[7] = sec[61];
             boot_code = new byte[(sec.Length == 1024 ? 448 : 448)];
             marker = new ushort();
-            // The signature word is read at 510 normally, or at 508 for a 1024-byte buffer. Bytes
-            // 55 AA assemble to 0xAA55.
-            marker = (ushort)(((ushort)sec[(sec.Length == 1024 ? 508 : 510) + 1] << 8) + (ushort)sec[(sec.Length == 1024 ? 508 : 510)]);
+            // The signature word is read at byte 510 of the boot sector, whatever the buffer's
+            // length. Bytes 55 AA assemble to 0xAA55.
+            marker = (ushort)(((ushort)sec[510 + 1] << 8) + (ushort)sec[510]);
         }
     }
 

@@ -1,0 +1,10 @@
+namespace WindowsInitiate
+{
+	/// <summary>
+	/// The direction a wipe runs over the sectors.
+	/// </summary>
+	public enum WipeType
+	{
+		Forward
+	}
+}
