@@ -1536,9 +1536,9 @@ namespace WindowsInitiate
 
         #endregion
 
-        #region GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, uint SectorCount)
+        #region GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, long SectorCount)
 
-        public static void GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, uint SectorCount)
+        public static void GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, long SectorCount)
         {
             // A null result string returns immediately and leaves the value unchanged.
             if (str == null) return;

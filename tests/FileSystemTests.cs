@@ -13,7 +13,7 @@ namespace WindowsInitiate.Tests
         {
             string fileSystem = "";
             var reader = new SectorReader("partition");
-            SystemPartition.GetFileSystemValue(reader, ref fileSystem, 0, (uint)sectors);
+            SystemPartition.GetFileSystemValue(reader, ref fileSystem, 0, sectors);
             reader.Dispose();
             return fileSystem;
         }
@@ -32,6 +32,7 @@ namespace WindowsInitiate.Tests
         [InlineData(64, "mke2fs -q -F -t ext3", "[EXT3]")]
         [InlineData(64, "mke2fs -q -F -t ext4", "[EXT4]")]
         [InlineData(64, "mkntfs -F -Q -q", "[NTFS]")]
+        [InlineData(5120, "mkntfs -F -Q -q", "[NTFS]")]
         [InlineData(64, "mkfs.jfs -q", "[JFS]")]
         [InlineData(300, "mkfs.xfs -q", "[XFS]")]
         [InlineData(64, "mkreiserfs -q -f", "[ReiserFS]")]
