@@ -342,9 +342,9 @@ namespace WindowsInitiate
                 _tSpt.Text = drive.SectorsPerTrack;
                 _tBps.Text = drive.BytesPerSector;
                 _tS.Text = SetSizeOfPartation(ulong.Parse(drive.Size));
-                // Assumes 512-byte sectors whatever BytesPerSector says. For example,
-                // 1000204886016 bytes gives 1953525168 sectors.
-                _totalSector = (long.Parse(drive.Size) / 512);
+                // Divides by the disk's own BytesPerSector. For example, 1000204886016 bytes of
+                // 512-byte sectors gives 1953525168 sectors.
+                _totalSector = (long.Parse(drive.Size) / long.Parse(drive.BytesPerSector));
                 _tTsc.Text = _totalSector.ToString();
             }
             catch
@@ -512,8 +512,8 @@ namespace WindowsInitiate
         }
 
         /// <summary>
-        /// Reads only the last character. For example, "Disk # 3" gives 3, and a two-digit disk
-        /// such as "Disk # 12" gives 2. Non-digits give -1.
+        /// Reads the number after the last space. For example, "Disk # 3" gives 3, and "Disk # 12"
+        /// gives 12. Non-digits give -1.
         /// </summary>
         public int GetParentDriveNumber(string columText)
         {
@@ -521,7 +521,7 @@ namespace WindowsInitiate
             int returnvalue;
             try
             {
-                returnvalue = int.Parse(columText.Substring(columText.Length - 1));
+                returnvalue = int.Parse(columText.Substring(columText.LastIndexOf(' ') + 1));
             }
             catch
             {

@@ -112,8 +112,8 @@ namespace WindowsInitiate
 
         private bool _alreadyDisposed;
         /// <summary>
-        /// Reads and writes that check this value skip the device unless it is "WinXP". Only the
-        /// floppy constructor and Initilize set that value.
+        /// Reads and writes that check this value skip the device unless it is "WinXP". The floppy
+        /// and file constructors and Initilize set that value.
         /// </summary>
         public string OS = "Win98";
         public SectorReader(String driveName, long partitionStartOffset)
@@ -186,9 +186,10 @@ namespace WindowsInitiate
 
         public SectorReader(string filePath, bool isFile)
         {
-            _isFile = false;
+            _isFile = isFile;
+            OS = "WinXP";
             // When isFile is true, CREATE_ALWAYS truncates or creates the file and opens it
-            // write-only, so reads through this handle fail. _isFile stays false either way.
+            // write-only, so reads through this handle fail.
             HDevice = isFile ?
             CreateFile(filePath, GenericWrite, FileShareWrite, 0, CREATE_ALWAYS, FILE_ATTRIBUTE_NORMAL, 0) :
             CreateFile(filePath, GenericRead | GenericWrite, FileShareRead | FileShareWrite, 0, OpenExisting, 0, 0);
@@ -454,7 +455,8 @@ namespace WindowsInitiate
 
             Microsoft.Win32.RegistryKey reg1 = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\disk\Enum");
             if (reg1 != null)
-                return int.Parse(reg1.GetValue("Count").ToString());
+                using (reg1)
+                    return int.Parse(reg1.GetValue("Count").ToString());
             return -1;
         }
 
@@ -501,6 +503,7 @@ namespace WindowsInitiate
             catch
             {
             }
+            CloseHandle(dh);
         }
 
         /// <summary>
@@ -575,6 +578,10 @@ namespace WindowsInitiate
             {
                 return -1;
             }
+            finally
+            {
+                CloseHandle(dh);
+            }
 
         }
 
@@ -592,7 +599,14 @@ namespace WindowsInitiate
 
             int dh = CreateFile("\\\\.\\PhysicalDrive" + driveIndex, GenericRead | GenericWrite, FileShareRead | FileShareWrite, 0, OpenExisting, 0, 0);
 
-            DeviceIoControl(dh, FSConstants.IoctlStorageGetMediaSerialNumber, IntPtr.Zero, 0, ref pmty, (uint)Marshal.SizeOf(typeof(MEDIA_SERAL_NUMBER_DATA)), ref bytesReturned, IntPtr.Zero);
+            try
+            {
+                DeviceIoControl(dh, FSConstants.IoctlStorageGetMediaSerialNumber, IntPtr.Zero, 0, ref pmty, (uint)Marshal.SizeOf(typeof(MEDIA_SERAL_NUMBER_DATA)), ref bytesReturned, IntPtr.Zero);
+            }
+            finally
+            {
+                CloseHandle(dh);
+            }
 
         }
 
@@ -611,6 +625,7 @@ namespace WindowsInitiate
             DeviceIoControl(dh, FSConstants.IoctlStorageGetDeviceNumber, IntPtr.Zero, 0, ref pmty1, (uint)Marshal.SizeOf(typeof(STORAGE_DEVICE_NUMBER)), ref bytesReturned, IntPtr.Zero);
             partitionNumber = (int)pmty1.PartitionNumber;
             driveNumber = (int)pmty1.DeviceNumber;
+            CloseHandle(dh);
             return true;
         }
 

@@ -28,7 +28,7 @@ namespace WindowsInitiate
 
         private string _osName;
         private TreeView _mTree;
-        private readonly int _numberOfDrives = -1;
+        private readonly int _numberOfDrives = SectorReader.TotalNumberofDrive();
         private int _ReduceVal;
 
         private string _camTypes = "alpa,andor technology,angenieux,argus,arnold & richter,arri,asahi," +
@@ -1126,7 +1126,7 @@ namespace WindowsInitiate
                                 // character for character, including "1.44 MB -512" without a
                                 // space. Otherwise the tree shows a hard-drive icon for the
                                 // floppy.
-                                switch ((uint)mo["DriveType"])
+                                switch ((uint)mo["MediaType"])
                                 {
                                     case 0:
                                         objFullDrive.InterfaceType = " Unknown Format ";

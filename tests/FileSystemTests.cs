@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Xunit;
 
@@ -31,6 +32,7 @@ namespace WindowsInitiate.Tests
         [InlineData(64, "mke2fs -q -F -t ext2", "[EXT2]")]
         [InlineData(64, "mke2fs -q -F -t ext3", "[EXT3]")]
         [InlineData(64, "mke2fs -q -F -t ext4", "[EXT4]")]
+        [InlineData(64, "mke2fs -q -F -t ext4 -O ^extent,^64bit,^flex_bg", "[EXT4]")]
         [InlineData(64, "mkntfs -F -Q -q", "[NTFS]")]
         [InlineData(5120, "mkntfs -F -Q -q", "[NTFS]")]
         [InlineData(64, "mkfs.jfs -q", "[JFS]")]
@@ -43,6 +45,22 @@ namespace WindowsInitiate.Tests
             {
                 long sectors = Make(devices, megabytes, mkfs);
                 Assert.Equal(expected, Detect(sectors));
+            }
+        }
+
+        [Fact]
+        public void TheExt2SuperblockIsReadAtItsOwnOffsets()
+        {
+            using (var devices = new Devices())
+            {
+                Make(devices, 64, "mke2fs -q -F -t ext4 -L Volume -M /mnt/point -U 0f1e2d3c-4b5a-6978-8796-a5b4c3d2e1f0");
+                devices.Run("TZ=UTC tune2fs -i 1d -T 20200102 partition");
+                var superblock = new FileSystem.ext2_super_block(devices.Read("partition", 1024, 1024));
+                Assert.Equal("Volume", new string(superblock.s_volume_name).TrimEnd('\0'));
+                Assert.Equal("/mnt/point", new string(superblock.s_last_mounted).TrimEnd('\0'));
+                Assert.Equal("0F-1E-2D-3C-4B-5A-69-78-87-96-A5-B4-C3-D2-E1-F0", BitConverter.ToString(superblock.s_uuid));
+                Assert.Equal(new uint[] { 1577923200, 86400, 0, 1, 11 }, new[] { superblock.s_lastcheck,
+                    superblock.s_checkinterval, superblock.s_creator_os, superblock.s_rev_level, superblock.s_first_ino });
             }
         }
 

@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -73,6 +75,38 @@ namespace WindowsInitiate.Tests
                 disposed.Dispose();
                 Assert.Null(disposed.ReadSector(0, 1));
                 Assert.Equal(-1, disposed.WriteSector(0, new byte[512]));
+            }
+        }
+
+        [Fact]
+        public void AFileReaderWritesSignedSectors()
+        {
+            using (var devices = new Devices())
+            {
+                string path = Path.Combine(devices.Folder, "image");
+                var writer = new SectorReader(path, true);
+                sbyte[] sector = Sectors(1, 3).Select(b => (sbyte)b).ToArray();
+
+                Assert.Equal(512, writer.WriteSector(0, sector));
+                writer.Dispose();
+                Assert.Equal(Sectors(1, 3), devices.Read("image", 0, 512));
+            }
+        }
+
+        [Fact]
+        public void TheDriveQueriesCloseTheDrivesTheyOpen()
+        {
+            using (var devices = new Devices())
+            {
+                devices.Run("truncate -s 1M PhysicalDrive3");
+                var drive = new FullDriveInfo();
+                int partitionNumber = -1, driveNumber = -1;
+                SectorReader.GetDriveInfo(3, ref drive);
+                SectorReader.GetDriveSize(3);
+                SectorReader.GetSerialNumneber(3);
+                SectorReader.GetPartitionNumber("PhysicalDrive3", ref partitionNumber, ref driveNumber);
+
+                devices.Run("! ls -l /proc/" + Process.GetCurrentProcess().Id + "/fd | grep PhysicalDrive3");
             }
         }
 

@@ -111,7 +111,7 @@ namespace WindowsInitiate.FileSystem
             hidden = ((uint)sec[offsetof_hidden + 3] << 24) + ((uint)sec[offsetof_hidden + 2] << 16) + ((uint)sec[offsetof_hidden + 1] << 8) + (uint)sec[offsetof_hidden];
             total_sect = ((uint)sec[offsetof_total_sect + 3] << 24) + ((uint)sec[offsetof_total_sect + 2] << 16) + ((uint)sec[offsetof_total_sect + 1] << 8) + (uint)sec[offsetof_total_sect];
 
-            fat32_length = new uint();
+            fat32_length = ((uint)sec[offsetof_fat32_length + 3] << 24) + ((uint)sec[offsetof_fat32_length + 2] << 16) + ((uint)sec[offsetof_fat32_length + 1] << 8) + (uint)sec[offsetof_fat32_length];
             flags = (ushort)(((ushort)sec[offsetof_flags + 1] << 8) + (ushort)sec[offsetof_flags]);
             version[0] = sec[offsetof_version];
             version[1] = sec[offsetof_version + 1];
@@ -284,24 +284,24 @@ namespace WindowsInitiate.FileSystem
             // First data sector. For example, with 1 reserved sector, 2 FATs of 9 sectors and 224
             // root entries, that is 1 + 18 + ceil(7168/512) = 33.
             pRoot = pResv + (fat_header.fats) * fat_length + (get_dir_entries() * 32 + 512 - 1) / 512;
+            if (total_sectors < pRoot)
+                return (int)fat_type.FAT_ERROR;
             // Data clusters. For example, (2880 - 33) / 1 gives 2847, which is FAT12.
             total_fat_clusters = (ulong)(((decimal)total_sectors - (decimal)pRoot) / fat_header.sectors_per_cluster);
 
             objFullDriveInfo.SectorsPerTrack = fat_header.secs_track.ToString();
             objFullDriveInfo.BytesPerSector = fat_sector_size().ToString();
-            // Sizes below use the 16-bit count only, so they are 0 when the boot sector stores its
-            // total in total_sect.
-            objFullDriveInfo.TotalNumberOfSector = sectors();
-            pInfo.PartitionSize = objFullDriveInfo.Size = (sectors() * fat_sector_size()).ToString();
+            objFullDriveInfo.TotalNumberOfSector = (long)total_sectors;
+            pInfo.PartitionSize = objFullDriveInfo.Size = (total_sectors * fat_sector_size()).ToString();
             pInfo.BytesPerSector = fat_sector_size();
-            pInfo.SectorInPartition = (long)sectors();
+            pInfo.SectorInPartition = (long)total_sectors;
             // The 4 volume-ID bytes are shown as a hex string in byte order.
             var _serialNumber = new SoapHexBinary(fat_header.BS_VolID);
             objFullDriveInfo.SerialNumber = _serialNumber.ToString();
             objFullDriveInfo.TracksPerCylinder = fat_header.heads.ToString();
             objFullDriveInfo.Signature = "55AA";
-            pInfo.PartitionSize = (sectors() * fat_sector_size()).ToString();
-            pInfo.TotalByte = (sectors() * fat_sector_size());
+            pInfo.PartitionSize = (total_sectors * fat_sector_size()).ToString();
+            pInfo.TotalByte = (long)(total_sectors * fat_sector_size());
 
             // Cluster-count limits: below 4085 is FAT12, below 65525 is FAT16, and anything else
             // is FAT32.
@@ -359,8 +359,7 @@ namespace WindowsInitiate.FileSystem
 
         /// <summary>
         /// Same checks as the overload above, but writes only the sector count and FileSystem to
-        /// the partition info. Here the sector count uses total_sectors, so it also covers the
-        /// 32-bit case.
+        /// the partition info.
         /// </summary>
         int test_FAT(int verbose, int dump_ind, long pSize, ref PartitionInfo pInfo)
         {
@@ -414,6 +413,8 @@ namespace WindowsInitiate.FileSystem
             ulong total_sectors = (sectors() > 0 ? sectors() : fat_header.total_sect);
             pResv = fat_header.reserved;
             pRoot = pResv + (fat_header.fats) * fat_length + (get_dir_entries() * 32 + 512 - 1) / 512;
+            if (total_sectors < pRoot)
+                return (int)fat_type.FAT_ERROR;
             total_fat_clusters = (ulong)(((decimal)total_sectors - (decimal)pRoot) / fat_header.sectors_per_cluster);
             pInfo.SectorInPartition = (long)total_sectors;
 

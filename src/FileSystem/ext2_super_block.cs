@@ -85,7 +85,7 @@ namespace WindowsInitiate.FileSystem
 
 		/// <summary>
 		/// BitConverter reads in the host's byte order, which is little-endian on Windows and
-		/// matches ext2's on-disk order. The block must reach index 152, or the reads throw.
+		/// matches ext2's on-disk order. The block must reach index 207, or the reads throw.
 		/// </summary>
 		public ext2_super_block(byte[] block)
 		{
@@ -114,28 +114,27 @@ namespace WindowsInitiate.FileSystem
 			this.s_state = BitConverter.ToUInt16(block, 58);
 			this.s_errors = BitConverter.ToUInt16(block, 60);
 			this.s_minor_rev_level = BitConverter.ToUInt16(block, 62);
-			this.s_lastcheck = BitConverter.ToUInt16(block, 64);
-			this.s_checkinterval = BitConverter.ToUInt32(block, 66);
-			this.s_creator_os = BitConverter.ToUInt32(block, 70);
-			this.s_rev_level = BitConverter.ToUInt32(block, 74);
-			this.s_def_resuid = BitConverter.ToUInt16(block, 82);
-			this.s_def_resgid = BitConverter.ToUInt16(block, 84);
-			this.s_first_ino = BitConverter.ToUInt16(block, 86);
+			this.s_lastcheck = BitConverter.ToUInt32(block, 64);
+			this.s_checkinterval = BitConverter.ToUInt32(block, 68);
+			this.s_creator_os = BitConverter.ToUInt32(block, 72);
+			this.s_rev_level = BitConverter.ToUInt32(block, 76);
+			this.s_def_resuid = BitConverter.ToUInt16(block, 80);
+			this.s_def_resgid = BitConverter.ToUInt16(block, 82);
+			this.s_first_ino = BitConverter.ToUInt32(block, 84);
 			this.s_inode_size = BitConverter.ToUInt16(block, 88);
 			this.s_block_group_nr = BitConverter.ToUInt16(block, 90);
-			this.s_feature_compat = BitConverter.ToUInt16(block, 92);
-			this.s_feature_incompat = BitConverter.ToUInt16(block, 94);
-			this.s_feature_ro_compat = BitConverter.ToUInt16(block, 96);
-			Buffer.BlockCopy(block, 98, this.s_uuid, 0, 16);
-			// Buffer.BlockCopy counts bytes, not elements, so copying into a char array packs two
-			// source bytes into each char.
-			Buffer.BlockCopy(block, 114, this.s_volume_name, 0, 16);
-			Buffer.BlockCopy(block, 130, this.s_last_mounted, 0, 16);
-			this.s_algorithm_usage_bitmap = BitConverter.ToUInt32(block, 146);
+			this.s_feature_compat = BitConverter.ToUInt32(block, 92);
+			this.s_feature_incompat = BitConverter.ToUInt32(block, 96);
+			this.s_feature_ro_compat = BitConverter.ToUInt32(block, 100);
+			Buffer.BlockCopy(block, 104, this.s_uuid, 0, 16);
+			// Array.Copy widens each source byte to one char.
+			Array.Copy(block, 120, this.s_volume_name, 0, 16);
+			Array.Copy(block, 136, this.s_last_mounted, 0, 64);
+			this.s_algorithm_usage_bitmap = BitConverter.ToUInt32(block, 200);
 			// Single-byte fields are taken directly, with no conversion.
-			this.s_prealloc_blocks = block[150];
-			this.s_prealloc_dir_blocks = block[151];
-			this.s_padding1 = block[152];
+			this.s_prealloc_blocks = block[204];
+			this.s_prealloc_dir_blocks = block[205];
+			this.s_padding1 = BitConverter.ToUInt16(block, 206);
 		}
 	}
 }

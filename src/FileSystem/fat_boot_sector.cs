@@ -2,7 +2,8 @@ namespace WindowsInitiate.FileSystem
 {
     /// <summary>
     /// Byte offset of each field in a FAT boot sector. The fields after backup_boot stand at their
-    /// FAT32 places.
+    /// FAT12/16 places, as the type label read at byte 54 and the FAT12 floppy that reads the volume
+    /// ID need.
     /// </summary>
     partial struct fat_boot_sector
     {
@@ -20,15 +21,16 @@ namespace WindowsInitiate.FileSystem
         const int offsetof_heads = 0x1A;
         const int offsetof_hidden = 0x1C;
         const int offsetof_total_sect = 0x20;
+        const int offsetof_fat32_length = 0x24;
         const int offsetof_flags = 0x28;
         const int offsetof_version = 0x2A;
         const int offsetof_root_cluster = 0x2C;
         const int offsetof_info_sector = 0x30;
         const int offsetof_backup_boot = 0x32;
-        const int offsetof_drive_number = 0x40;
-        const int offsetof_reserved3 = 0x41;
-        const int offsetof_boot_sig = 0x42;
-        const int offsetof_BS_VolID = 0x43;
-        const int offsetof_BS_volume_label = 0x47;
+        const int offsetof_drive_number = 0x24;
+        const int offsetof_reserved3 = 0x25;
+        const int offsetof_boot_sig = 0x26;
+        const int offsetof_BS_VolID = 0x27;
+        const int offsetof_BS_volume_label = 0x2B;
     }
 }
