@@ -15,12 +15,11 @@ namespace WindowsInitiate
 		/// </summary>
 		public static void StructureToByteArray(object obj, ref MemoryStream stream)
 		{
-			byte[] array = new byte[Marshal.SizeOf(obj)];
-			GCHandle gCHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr destination = gCHandle.AddrOfPinnedObject();
-			Marshal.StructureToPtr(obj, destination, true);
-			stream.Write(array, 0, array.Length);
-			gCHandle.Free();
+			byte[] bytes = new byte[Marshal.SizeOf(obj)];
+			GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			Marshal.StructureToPtr(obj, handle.AddrOfPinnedObject(), true);
+			stream.Write(bytes, 0, bytes.Length);
+			handle.Free();
 		}
 
 		/// <summary>
@@ -29,20 +28,18 @@ namespace WindowsInitiate
 		public static void StructureToByteArray(object obj, ref byte[] buffer)
 		{
 			buffer = new byte[Marshal.SizeOf(obj)];
-			GCHandle gCHandle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
-			IntPtr destination = gCHandle.AddrOfPinnedObject();
-			Marshal.StructureToPtr(obj, destination, true);
-			gCHandle.Free();
+			GCHandle handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+			Marshal.StructureToPtr(obj, handle.AddrOfPinnedObject(), true);
+			handle.Free();
 		}
 
 		public static byte[] StructureToByteArray(object obj)
 		{
-			byte[] array = new byte[Marshal.SizeOf(obj)];
-			GCHandle gCHandle = GCHandle.Alloc(array, GCHandleType.Pinned);
-			IntPtr destination = gCHandle.AddrOfPinnedObject();
-			Marshal.StructureToPtr(obj, destination, true);
-			gCHandle.Free();
-			return array;
+			byte[] bytes = new byte[Marshal.SizeOf(obj)];
+			GCHandle handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+			Marshal.StructureToPtr(obj, handle.AddrOfPinnedObject(), true);
+			handle.Free();
+			return bytes;
 		}
 
 		/// <summary>
@@ -64,7 +61,7 @@ namespace WindowsInitiate
 		public static byte[] StructureToByteArray(SaveFullDriveInfoForFile obj)
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			StructureToByteArray((object)obj.SaveDriveInfo, ref memoryStream);
+			StructureToByteArray(obj.SaveDriveInfo, ref memoryStream);
 			StructToBuffer.GetByteArrayOfLogicalDrives(obj.LogicalDrive, ref memoryStream);
 			return memoryStream.ToArray();
 		}
@@ -114,40 +111,36 @@ namespace WindowsInitiate
 		/// </summary>
 		public static ReportSaveData GetReprotGUIValue(byte[] buffer)
 		{
-			ReportSaveData result = default(ReportSaveData);
-			int num = Marshal.SizeOf(typeof(ReportSaveData));
-			byte[] driveArray = new byte[num];
-			Buffer.BlockCopy(buffer, 0, driveArray, 0, num);
+			int offset = Marshal.SizeOf(typeof(ReportSaveData));
+			byte[] header = new byte[offset];
+			Buffer.BlockCopy(buffer, 0, header, 0, offset);
 			object obj = default(ReportSaveData);
-			StructToBuffer.ByteArrayToStructure(driveArray, ref obj);
-			result = (ReportSaveData)obj;
+			StructToBuffer.ByteArrayToStructure(header, ref obj);
+			ReportSaveData result = (ReportSaveData)obj;
 			if (result.isBadSectorInformation)
 			{
-				object tempObject = default(GetBadSectorInformation);
-				int num2 = (int)result.sizeBadSectorInformation * Marshal.SizeOf(typeof(GetBadSectorInformation));
-				byte[] array = new byte[num2];
-				Buffer.BlockCopy(buffer, num, array, 0, num2);
-				CloningInformation.BadSectorInfo = StructToBuffer.GetArrayListofGivenObject(array, tempObject);
+				int length = (int)result.sizeBadSectorInformation * Marshal.SizeOf(typeof(GetBadSectorInformation));
+				byte[] section = new byte[length];
+				Buffer.BlockCopy(buffer, offset, section, 0, length);
+				CloningInformation.BadSectorInfo = StructToBuffer.GetArrayListofGivenObject(section, default(GetBadSectorInformation));
 				// Moves the offset so the next section starts after this one.
-				num += num2;
+				offset += length;
 			}
 			if (result.isJumpInformation)
 			{
-				object tempObject2 = default(GetJumpInformation);
-				int num3 = (int)result.sizeJumpInformation * Marshal.SizeOf(typeof(GetJumpInformation));
-				byte[] array2 = new byte[num3];
-				Buffer.BlockCopy(buffer, num, array2, 0, num3);
-				CloningInformation.JumpInfo = StructToBuffer.GetArrayListofGivenObject(array2, tempObject2);
-				num += num3;
+				int length = (int)result.sizeJumpInformation * Marshal.SizeOf(typeof(GetJumpInformation));
+				byte[] section = new byte[length];
+				Buffer.BlockCopy(buffer, offset, section, 0, length);
+				CloningInformation.JumpInfo = StructToBuffer.GetArrayListofGivenObject(section, default(GetJumpInformation));
+				offset += length;
 			}
 			if (result.isLogInformation)
 			{
-				object tempObject3 = default(LogReport.SaveSectorRange);
-				int num4 = (int)result.sizeLogInformation * Marshal.SizeOf(typeof(LogReport.SaveSectorRange));
-				byte[] array3 = new byte[num4];
-				Buffer.BlockCopy(buffer, num, array3, 0, num4);
+				int length = (int)result.sizeLogInformation * Marshal.SizeOf(typeof(LogReport.SaveSectorRange));
+				byte[] section = new byte[length];
+				Buffer.BlockCopy(buffer, offset, section, 0, length);
 				// The log section is last, so the offset is not advanced.
-				CloningInformation.LogInfo = StructToBuffer.GetArrayListofGivenObject(array3, tempObject3);
+				CloningInformation.LogInfo = StructToBuffer.GetArrayListofGivenObject(section, default(LogReport.SaveSectorRange));
 			}
 			return result;
 		}
@@ -159,15 +152,15 @@ namespace WindowsInitiate
 		public static GetFullDriveInfoForFile GetFullDriveInfoForFile(byte[] buffer)
 		{
 			GetFullDriveInfoForFile result = default(GetFullDriveInfoForFile);
-			int num = Marshal.SizeOf(typeof(FullDriveInfo));
-			byte[] driveArray = new byte[num];
-			Buffer.BlockCopy(buffer, 0, driveArray, 0, num);
+			int driveSize = Marshal.SizeOf(typeof(FullDriveInfo));
+			byte[] driveArray = new byte[driveSize];
+			Buffer.BlockCopy(buffer, 0, driveArray, 0, driveSize);
 			object obj = default(FullDriveInfo);
 			StructToBuffer.ByteArrayToStructure(driveArray, ref obj);
 			result.SaveDriveInfo = (FullDriveInfo)obj;
-			byte[] array = new byte[buffer.Length - num];
-			Buffer.BlockCopy(buffer, num, array, 0, array.Length);
-			result.LogicalDrive = StructToBuffer.GetLogicalDrive(array);
+			byte[] partitions = new byte[buffer.Length - driveSize];
+			Buffer.BlockCopy(buffer, driveSize, partitions, 0, partitions.Length);
+			result.LogicalDrive = StructToBuffer.GetLogicalDrive(partitions);
 			return result;
 		}
 
@@ -178,10 +171,10 @@ namespace WindowsInitiate
 		/// </summary>
 		public static void ByteArrayToStructure(byte[] bytearray, ref object obj)
 		{
-			IntPtr intPtr = Marshal.AllocHGlobal(bytearray.Length);
-			Marshal.Copy(bytearray, 0, intPtr, bytearray.Length);
-			obj = Marshal.PtrToStructure(intPtr, obj.GetType());
-			Marshal.FreeHGlobal(intPtr);
+			IntPtr memory = Marshal.AllocHGlobal(bytearray.Length);
+			Marshal.Copy(bytearray, 0, memory, bytearray.Length);
+			obj = Marshal.PtrToStructure(memory, obj.GetType());
+			Marshal.FreeHGlobal(memory);
 		}
 
 		/// <summary>
@@ -189,10 +182,10 @@ namespace WindowsInitiate
 		/// </summary>
 		public static object ByteArrayToStructure(byte[] bytearray, object obj)
 		{
-			IntPtr intPtr = Marshal.AllocHGlobal(bytearray.Length);
-			Marshal.Copy(bytearray, 0, intPtr, bytearray.Length);
-			obj = Marshal.PtrToStructure(intPtr, obj.GetType());
-			Marshal.FreeHGlobal(intPtr);
+			IntPtr memory = Marshal.AllocHGlobal(bytearray.Length);
+			Marshal.Copy(bytearray, 0, memory, bytearray.Length);
+			obj = Marshal.PtrToStructure(memory, obj.GetType());
+			Marshal.FreeHGlobal(memory);
 			return obj;
 		}
 
@@ -203,16 +196,16 @@ namespace WindowsInitiate
 		private static ArrayList GetArrayListofGivenObject(byte[] driveArray, object tempObject)
 		{
 			ArrayList arrayList = new ArrayList();
-			int num = Marshal.SizeOf(tempObject);
-			IntPtr intPtr = Marshal.AllocHGlobal(num);
-			byte[] array = new byte[num];
-			for (int i = 0; i < driveArray.Length / num; i++)
+			int recordSize = Marshal.SizeOf(tempObject);
+			IntPtr memory = Marshal.AllocHGlobal(recordSize);
+			byte[] record = new byte[recordSize];
+			for (int i = 0; i < driveArray.Length / recordSize; i++)
 			{
-				Buffer.BlockCopy(driveArray, i * num, array, 0, num);
-				Marshal.Copy(array, 0, intPtr, array.Length);
-				arrayList.Add(Marshal.PtrToStructure(intPtr, tempObject.GetType()));
+				Buffer.BlockCopy(driveArray, i * recordSize, record, 0, recordSize);
+				Marshal.Copy(record, 0, memory, record.Length);
+				arrayList.Add(Marshal.PtrToStructure(memory, tempObject.GetType()));
 			}
-			Marshal.FreeHGlobal(intPtr);
+			Marshal.FreeHGlobal(memory);
 			return arrayList;
 		}
 
@@ -221,20 +214,18 @@ namespace WindowsInitiate
 		/// </summary>
 		private static PartitionInfo[] GetLogicalDrive(byte[] driveArray)
 		{
-			int num = Marshal.SizeOf(typeof(PartitionInfo));
-			PartitionInfo[] array = new PartitionInfo[driveArray.Length / num];
-			IntPtr intPtr = Marshal.AllocHGlobal(num);
-			byte[] array2 = new byte[num];
-			object obj = default(PartitionInfo);
-			for (int i = 0; i < array.Length; i++)
+			int recordSize = Marshal.SizeOf(typeof(PartitionInfo));
+			PartitionInfo[] partitions = new PartitionInfo[driveArray.Length / recordSize];
+			IntPtr memory = Marshal.AllocHGlobal(recordSize);
+			byte[] record = new byte[recordSize];
+			for (int i = 0; i < partitions.Length; i++)
 			{
-				Buffer.BlockCopy(driveArray, i * num, array2, 0, num);
-				Marshal.Copy(array2, 0, intPtr, array2.Length);
-				ref PartitionInfo ptr = ref array[i];
-				ptr = (PartitionInfo)Marshal.PtrToStructure(intPtr, obj.GetType());
+				Buffer.BlockCopy(driveArray, i * recordSize, record, 0, recordSize);
+				Marshal.Copy(record, 0, memory, record.Length);
+				partitions[i] = (PartitionInfo)Marshal.PtrToStructure(memory, typeof(PartitionInfo));
 			}
-			Marshal.FreeHGlobal(intPtr);
-			return array;
+			Marshal.FreeHGlobal(memory);
+			return partitions;
 		}
 	}
 }
