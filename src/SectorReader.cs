@@ -147,7 +147,7 @@ namespace WindowsInitiate
                         GC.SuppressFinalize(HDevice);
                         // After this, reads return null and writes return -1, because they test
                         // HDevice against InvalidHandleValue.
-                        HDevice = -1;
+                        HDevice = InvalidHandleValue;
                     }
                     catch
                     {
@@ -208,7 +208,7 @@ namespace WindowsInitiate
             string driveLetter = "\\\\.\\" + driveName;
 
             //For Windows NT 
-            if (dh == -1)
+            if (dh == InvalidHandleValue)
             {
                 OS = "WinXP";
                 HDevice = CreateFile(driveLetter, GenericRead | GenericWrite, FileShareRead | FileShareWrite, 0, OpenExisting, 0, 0);
@@ -233,18 +233,16 @@ namespace WindowsInitiate
                 {
                     fixed (byte* pSector = sector)
                     {
-
-                        byte* tmpBuff = pSector;
                         // Byte offset is split for SetFilePointer. For example, sector 8,388,608 *
                         // 512 = 4,294,967,296 gives low 0 and high 1.
                         _tmp64 = startingLogicalSectors * 512;
                         _tmpVal = (uint)(_tmp64 & 0xFFFFFFFF);
                         int high = (int)(_tmp64 >> 32);
                         SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
-                        int tmp;
+                        int bytesRead;
                         // The bytes-read count is not checked. A short read leaves the rest of the
                         // buffer zero but still returns it.
-                        _testFlag = ReadFile(HDevice, tmpBuff, 512 * numberOfSectors, &tmp, 0);
+                        _testFlag = ReadFile(HDevice, pSector, 512 * numberOfSectors, &bytesRead, 0);
 
                         if (!_testFlag)
                         {
@@ -280,14 +278,12 @@ namespace WindowsInitiate
             {
                 fixed (sbyte* pSector = sector)
                 {
-
-                    sbyte* tmpBuff = pSector;
                     _tmp64 = startingLogicalSectors * 512;
                     _tmpVal = (uint)(_tmp64 & 0xFFFFFFFF);
                     int high = (int)(_tmp64 >> 32);
                     SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
-                    int tmp;
-                    _testFlag = ReadFile(HDevice, tmpBuff, 512 * numberOfSectors, &tmp, 0);
+                    int bytesRead;
+                    _testFlag = ReadFile(HDevice, pSector, 512 * numberOfSectors, &bytesRead, 0);
 
                     if (!_testFlag)
                     {
@@ -316,18 +312,16 @@ namespace WindowsInitiate
             {
                 fixed (sbyte* pSector = sector)
                 {
-
-                    sbyte* tmpBuff = pSector;
                     _tmp64 = startingLogicalSectors * 512;
                     _tmpVal = (uint)(_tmp64 & 0xFFFFFFFF);
                     int high = (int)(_tmp64 >> 32);
                     SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
-                    int tmp;
+                    int bytesRead;
 
 
                     // numberOfBytes is truncated to 32 bits here, so values of 4 GiB or more do
                     // not read the full length.
-                    _testFlag = ReadFile(HDevice, tmpBuff, (uint)numberOfBytes, &tmp, 0);
+                    _testFlag = ReadFile(HDevice, pSector, (uint)numberOfBytes, &bytesRead, 0);
 
                     if (!_testFlag)
                     {
@@ -352,16 +346,14 @@ namespace WindowsInitiate
             {
                 fixed (byte* pSector = sector)
                 {
-
-                    byte* tmpBuff = pSector;
                     _tmp64 = startingLogicalSectors * 512;
                     _tmpVal = (uint)(_tmp64 & 0xFFFFFFFF);
                     int high = (int)(_tmp64 >> 32);
                     SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
-                    int tmp;
+                    int bytesRead;
 
 
-                    _testFlag = ReadFile(HDevice, tmpBuff, (uint)numberOfBytes, &tmp, 0);
+                    _testFlag = ReadFile(HDevice, pSector, (uint)numberOfBytes, &bytesRead, 0);
 
                     if (!_testFlag)
                     {
@@ -397,7 +389,7 @@ namespace WindowsInitiate
                     int high = (int)(_tmp64 >> 32);
                     SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
 
-                    _testFlag = WriteFile(HDevice, (void*)tmpBuff, buffer.Length, &write, 0);
+                    _testFlag = WriteFile(HDevice, tmpBuff, buffer.Length, &write, 0);
                     if (!_testFlag)
                         return -1;
                 }
@@ -431,7 +423,7 @@ namespace WindowsInitiate
                     int high = (int)(_tmp64 >> 32);
                     SetFilePointer(HDevice, _tmpVal, &high, FileBegin);
 
-                    _testFlag = WriteFile(HDevice, (void*)tmpBuff, buffer.Length, &write, 0);
+                    _testFlag = WriteFile(HDevice, tmpBuff, buffer.Length, &write, 0);
                     if (!_testFlag)
                         return -1;
                 }
@@ -588,20 +580,20 @@ namespace WindowsInitiate
         #endregion
 
         #region "GetDriveSizefuction"
-        public static unsafe void GetUsbInfo(ref MEDIA_SERAL_NUMBER_DATA pmty, int driveIndex)
+        public static unsafe void GetUsbInfo(ref MEDIA_SERAL_NUMBER_DATA serialNumber, int driveIndex)
         {
 
 
             uint bytesReturned = 0;
 
-            pmty.Reserved = new uint[2];
-            pmty.SerialNumberData = new char[1];
+            serialNumber.Reserved = new uint[2];
+            serialNumber.SerialNumberData = new char[1];
 
             int dh = CreateFile("\\\\.\\PhysicalDrive" + driveIndex, GenericRead | GenericWrite, FileShareRead | FileShareWrite, 0, OpenExisting, 0, 0);
 
             try
             {
-                DeviceIoControl(dh, FSConstants.IoctlStorageGetMediaSerialNumber, IntPtr.Zero, 0, ref pmty, (uint)Marshal.SizeOf(typeof(MEDIA_SERAL_NUMBER_DATA)), ref bytesReturned, IntPtr.Zero);
+                DeviceIoControl(dh, FSConstants.IoctlStorageGetMediaSerialNumber, IntPtr.Zero, 0, ref serialNumber, (uint)Marshal.SizeOf(typeof(MEDIA_SERAL_NUMBER_DATA)), ref bytesReturned, IntPtr.Zero);
             }
             finally
             {
@@ -618,13 +610,13 @@ namespace WindowsInitiate
         {
             uint bytesReturned = 0;
 
-            STORAGE_DEVICE_NUMBER pmty1 = new STORAGE_DEVICE_NUMBER();
+            STORAGE_DEVICE_NUMBER deviceNumber = new STORAGE_DEVICE_NUMBER();
             int dh = CreateFile("\\\\.\\" + partitionName, GenericRead | GenericWrite, FileShareRead | FileShareWrite, 0, OpenExisting, 0, 0);
-            if (dh == -1)
+            if (dh == InvalidHandleValue)
                 return false;
-            DeviceIoControl(dh, FSConstants.IoctlStorageGetDeviceNumber, IntPtr.Zero, 0, ref pmty1, (uint)Marshal.SizeOf(typeof(STORAGE_DEVICE_NUMBER)), ref bytesReturned, IntPtr.Zero);
-            partitionNumber = (int)pmty1.PartitionNumber;
-            driveNumber = (int)pmty1.DeviceNumber;
+            DeviceIoControl(dh, FSConstants.IoctlStorageGetDeviceNumber, IntPtr.Zero, 0, ref deviceNumber, (uint)Marshal.SizeOf(typeof(STORAGE_DEVICE_NUMBER)), ref bytesReturned, IntPtr.Zero);
+            partitionNumber = (int)deviceNumber.PartitionNumber;
+            driveNumber = (int)deviceNumber.DeviceNumber;
             CloseHandle(dh);
             return true;
         }
@@ -661,17 +653,17 @@ namespace WindowsInitiate
         {
             int BytesReturned = 0;
 
-            return DeviceIoControl(handle, FsctlDismountVolume, null, 0, null, 0, (int*)&BytesReturned, 0);
+            return DeviceIoControl(handle, FsctlDismountVolume, null, 0, null, 0, &BytesReturned, 0);
         }
         /// <summary>
         /// Sends FsctlLockVolume on the given handle. Windows holds the lock until that handle is
         /// unlocked or closed.
         /// </summary>
-        public static unsafe bool UnLockDevice(int handle)
+        public static unsafe bool LockDevice(int handle)
         {
             int BytesReturned = 0;
 
-            return DeviceIoControl(handle, FSConstants.FsctlLockVolume, null, 0, null, 0, (int*)&BytesReturned, 0);
+            return DeviceIoControl(handle, FSConstants.FsctlLockVolume, null, 0, null, 0, &BytesReturned, 0);
         }
         #endregion
 
