@@ -75,8 +75,7 @@ namespace WindowsInitiate.FileSystem
             BS_VolID = new byte[4];
             BS_volume_label = new byte[11];
             BS_fs_type = new byte[8];
-            // 448 in both cases, so the buffer size never changes boot_code.
-            boot_code = new byte[(sec.Length == 1024 ? 448 : 448)];
+            boot_code = new byte[448];
             marker = new ushort();
 
             ignored[0] = sec[offsetof_ignored];
@@ -97,7 +96,7 @@ namespace WindowsInitiate.FileSystem
             sector_size[1] = sec[offsetof_sector_size + 1];
 
             sectors_per_cluster = sec[offsetof_sectors_per_cluster];
-            reserved = (ushort)(((ushort)sec[offsetof_reserved + 1] << 8) + (ushort)sec[offsetof_reserved]);
+            reserved = (ushort)((sec[offsetof_reserved + 1] << 8) + sec[offsetof_reserved]);
             fats = sec[offsetof_fats];
             dir_entries[0] = sec[offsetof_dir_entries];
             dir_entries[1] = sec[offsetof_dir_entries + 1];
@@ -105,20 +104,19 @@ namespace WindowsInitiate.FileSystem
             sectors[1] = sec[offsetof_sectors + 1];
 
             media = sec[offsetof_media];
-            fat_length = (ushort)(((ushort)sec[offsetof_fat_length + 1] << 8) + (ushort)sec[offsetof_fat_length]);
-            secs_track = (ushort)(((ushort)sec[offsetof_secs_track + 1] << 8) + (ushort)sec[offsetof_secs_track]);
-            heads = (ushort)(((ushort)sec[offsetof_heads + 1] << 8) + (ushort)sec[offsetof_heads]);
+            fat_length = (ushort)((sec[offsetof_fat_length + 1] << 8) + sec[offsetof_fat_length]);
+            secs_track = (ushort)((sec[offsetof_secs_track + 1] << 8) + sec[offsetof_secs_track]);
+            heads = (ushort)((sec[offsetof_heads + 1] << 8) + sec[offsetof_heads]);
             hidden = ((uint)sec[offsetof_hidden + 3] << 24) + ((uint)sec[offsetof_hidden + 2] << 16) + ((uint)sec[offsetof_hidden + 1] << 8) + (uint)sec[offsetof_hidden];
             total_sect = ((uint)sec[offsetof_total_sect + 3] << 24) + ((uint)sec[offsetof_total_sect + 2] << 16) + ((uint)sec[offsetof_total_sect + 1] << 8) + (uint)sec[offsetof_total_sect];
 
             fat32_length = ((uint)sec[offsetof_fat32_length + 3] << 24) + ((uint)sec[offsetof_fat32_length + 2] << 16) + ((uint)sec[offsetof_fat32_length + 1] << 8) + (uint)sec[offsetof_fat32_length];
-            flags = (ushort)(((ushort)sec[offsetof_flags + 1] << 8) + (ushort)sec[offsetof_flags]);
+            flags = (ushort)((sec[offsetof_flags + 1] << 8) + sec[offsetof_flags]);
             version[0] = sec[offsetof_version];
             version[1] = sec[offsetof_version + 1];
             root_cluster = ((uint)sec[offsetof_root_cluster + 3] << 24) + ((uint)sec[offsetof_root_cluster + 2] << 16) + ((uint)sec[offsetof_root_cluster + 1] << 8) + (uint)sec[offsetof_root_cluster];
-            info_sector = (ushort)(((ushort)sec[offsetof_info_sector + 1] << 8) + (ushort)sec[offsetof_info_sector]);
-            backup_boot = (ushort)(((ushort)sec[offsetof_backup_boot + 1] << 8) + (ushort)sec[offsetof_backup_boot]);
-            reserved2 = new byte[12];
+            info_sector = (ushort)((sec[offsetof_info_sector + 1] << 8) + sec[offsetof_info_sector]);
+            backup_boot = (ushort)((sec[offsetof_backup_boot + 1] << 8) + sec[offsetof_backup_boot]);
 
             drive_number = sec[offsetof_drive_number];
             reserved3 = sec[offsetof_reserved3];
@@ -151,11 +149,9 @@ namespace WindowsInitiate.FileSystem
             BS_fs_type[5] = sec[59];
             BS_fs_type[6] = sec[60];
             BS_fs_type[7] = sec[61];
-            boot_code = new byte[(sec.Length == 1024 ? 448 : 448)];
-            marker = new ushort();
             // The signature word is read at byte 510 of the boot sector, whatever the buffer's
             // length. Bytes 55 AA assemble to 0xAA55.
-            marker = (ushort)(((ushort)sec[510 + 1] << 8) + (ushort)sec[510]);
+            marker = (ushort)((sec[510 + 1] << 8) + sec[510]);
         }
     }
 
@@ -230,13 +226,13 @@ namespace WindowsInitiate.FileSystem
 
             // Requires the 0xAA55 signature, a jump byte of EB or E9, and 1 or 2 FATs before
             // anything else is trusted.
-            if (!((fat_header.marker == (ushort)0xAA55) && ((fat_header.ignored[0] == (byte)0xEB) || (fat_header.ignored[0] == (byte)0xE9)) &&
+            if (!((fat_header.marker == 0xAA55) && ((fat_header.ignored[0] == 0xEB) || (fat_header.ignored[0] == 0xE9)) &&
                 (fat_header.fats == 1 || fat_header.fats == 2)))
                 return (int)fat_type.FAT_ERROR;
 
             // A short jump (EB) must be followed by a NOP (90) at byte 2. A near jump (E9) is
             // accepted as is.
-            if (((fat_header.ignored[0] != (byte)0xeb) || (fat_header.ignored[2] != (byte)0x90)) && (fat_header.ignored[0] != (byte)0xe9))
+            if (((fat_header.ignored[0] != 0xeb) || (fat_header.ignored[2] != 0x90)) && (fat_header.ignored[0] != 0xe9))
             {
                 return (int)fat_type.FAT_ERROR;
             }
@@ -296,8 +292,7 @@ namespace WindowsInitiate.FileSystem
             pInfo.BytesPerSector = fat_sector_size();
             pInfo.SectorInPartition = (long)total_sectors;
             // The 4 volume-ID bytes are shown as a hex string in byte order.
-            var _serialNumber = new SoapHexBinary(fat_header.BS_VolID);
-            objFullDriveInfo.SerialNumber = _serialNumber.ToString();
+            objFullDriveInfo.SerialNumber = new SoapHexBinary(fat_header.BS_VolID).ToString();
             objFullDriveInfo.TracksPerCylinder = fat_header.heads.ToString();
             objFullDriveInfo.Signature = "55AA";
             pInfo.PartitionSize = (total_sectors * fat_sector_size()).ToString();
@@ -366,11 +361,11 @@ namespace WindowsInitiate.FileSystem
             UInt64 pRoot, pResv;
             ulong total_fat_clusters = 0;
 
-            if (!((fat_header.marker == (ushort)0xAA55) && ((fat_header.ignored[0] == (byte)0xEB) || (fat_header.ignored[0] == (byte)0xE9)) &&
+            if (!((fat_header.marker == 0xAA55) && ((fat_header.ignored[0] == 0xEB) || (fat_header.ignored[0] == 0xE9)) &&
                 (fat_header.fats == 1 || fat_header.fats == 2)))
                 return (int)fat_type.FAT_ERROR;
 
-            if (((fat_header.ignored[0] != (byte)0xeb) || (fat_header.ignored[2] != (byte)0x90)) && (fat_header.ignored[0] != (byte)0xe9))
+            if (((fat_header.ignored[0] != 0xeb) || (fat_header.ignored[2] != 0x90)) && (fat_header.ignored[0] != 0xe9))
             {
                 return (int)fat_type.FAT_ERROR;
             }
