@@ -432,7 +432,7 @@ namespace WindowsInitiate
                         // bytes. A missing line or field throws, and the drive is then read from
                         // the management service instead.
                         string[] strValues = ((string)list[i]).Split('~');
-                        objFullDrive.Size = (long.Parse(strValues[4].Trim()) * 512 * 1).ToString();
+                        objFullDrive.Size = (long.Parse(strValues[4].Trim()) * 512).ToString();
                         objFullDrive.Model = strValues[0].TrimStart();
                         objFullDrive.SerialNumber = strValues[1].TrimStart();
                     }
@@ -548,7 +548,7 @@ namespace WindowsInitiate
         public static string ReverseSerialNumber(string serialNumber)
         {
             serialNumber = serialNumber.Trim();
-            System.Text.StringBuilder raw = new StringBuilder();
+            StringBuilder raw = new StringBuilder();
             for (int i = 0; i < serialNumber.Length; i = i + 2)
             {
                 // Each pair of characters is swapped, so "ABCD" becomes "BADC". An odd-length
@@ -556,7 +556,7 @@ namespace WindowsInitiate
                 // is caught and the serial is taken from PNPDeviceID instead.
                 raw.Append(String.Format("{0}{1}", serialNumber[i + 1], serialNumber[i]));
             }
-            return serialNumber = raw.ToString();
+            return raw.ToString();
         }
 
         #endregion
@@ -707,7 +707,6 @@ namespace WindowsInitiate
                                                 ushort Ptype, long startingSector, long sectorInPartition,
                                                 long bytesPerSector, long parentDriveSize, string volumeLabel)
         {
-            string tempLbl = "";
             PartitionInfo currentpartition = new PartitionInfo();
             long tempDriveSize = 0;
             FullDriveInfo objParentDrive;
@@ -721,9 +720,7 @@ namespace WindowsInitiate
             // name and "[None]" as the file system instead of the volume label.
             if (partitionNumber != 99)
             {
-                if (tempLbl == "") tempLbl = volumeLabel;
-
-                currentpartition.CureentPartitionName = tempLbl + " " + (fileSystem.Trim());
+                currentpartition.CureentPartitionName = volumeLabel + " " + fileSystem.Trim();
             }
             else
             {
@@ -751,18 +748,18 @@ namespace WindowsInitiate
 
         #endregion
 
-        #region GetFileSystemType(string str)
+        #region GetFileSystemType(string fileSystem)
 
-        private static byte GetFileSystemType(string str)
+        private static byte GetFileSystemType(string fileSystem)
         {
             // Maps a file system name to an MBR partition type byte. Any name not listed maps to
             // 0x21.
-            switch (str)
+            switch (fileSystem)
             {
                 case "FAT12":
                     return 0x01;
                 case "Xenix":
-                    return 0x002;
+                    return 0x02;
                 case "Xenix:usr":
                     return 0x03;
                 case "FAT16":
@@ -810,7 +807,7 @@ namespace WindowsInitiate
 
 
             if (strFileSystem == "NTFS")
-                return (byte)7;
+                return 7;
             return 255;
         }
 
@@ -832,7 +829,7 @@ namespace WindowsInitiate
 
             drive.PartitionNumber = partitionNumber;
             drive.Type = CheckDriveType(fileSystemType);
-            drive.MBRValue.BootInditcator = (byte)0;
+            drive.MBRValue.BootInditcator = 0;
             // The start sector is converted to cylinder/head/sector form with heads =
             // TracksPerCylinder and sectors per track = SectorsPerTrack. For example, with 255
             // heads, 63 sectors per track and a start of 2048: cylinder = 2048 / 16065 = 0, head =
@@ -882,7 +879,7 @@ namespace WindowsInitiate
             // A file system name already stored is reused. Otherwise the partition's sectors are
             // read to detect it.
             if (!string.IsNullOrEmpty(drive.FileSystem))
-                tempfileSystemTpe = drive.FileSystem == "[Unknown]" ? "[Unknown]" : drive.FileSystem;
+                tempfileSystemTpe = drive.FileSystem;
             else
             {
                 SectorReader sr = new SectorReader("PhysicalDrive" + driveNumber);
@@ -890,7 +887,7 @@ namespace WindowsInitiate
                 GetFileSystemValue(sr, ref tempfileSystemTpe, (uint)startingSector, (uint)sectorInPartitoin);
 
                 if (!string.IsNullOrEmpty(tempfileSystemTpe))
-                    drive.FileSystem = tempfileSystemTpe == "[Unknown]" ? "[Unknown]" : tempfileSystemTpe;
+                    drive.FileSystem = tempfileSystemTpe;
                 else if (fileSystemType != null)
                     tempfileSystemTpe = fileSystemType == "" ? "[Unknown]" : "[" + fileSystemType + "]";
             }
@@ -1081,7 +1078,7 @@ namespace WindowsInitiate
             catch
             {
             }
-            string str1, str;
+            string antecedent, driveName;
             ManagementObjectSearcher seacher, seacherLogicalDrive;
 
             try
@@ -1247,7 +1244,7 @@ namespace WindowsInitiate
                                 objFullDrive.TotalNumberOfSector = driveInfo.TotalSize / partionInfo.BytesPerSector;
                                 objFullDrive.Size = driveInfo.TotalSize.ToString();
 
-                                partionInfo.MBRValue.BootInditcator = (byte)0;
+                                partionInfo.MBRValue.BootInditcator = 0;
                                 // A floppy is described as one partition starting at sector 0,
                                 // which is cylinder 0, head 0, sector 1.
                                 partionInfo.MBRValue.Cylinder = (byte)(0 / (long.Parse(objFullDrive.TracksPerCylinder) * long.Parse(objFullDrive.SectorsPerTrack)));
@@ -1260,7 +1257,7 @@ namespace WindowsInitiate
                                     (long.Parse(objFullDrive.TracksPerCylinder) * long.Parse(objFullDrive.SectorsPerTrack)));
                                 partionInfo.MBRValue.LastHead = (byte)((k) / (long.Parse(objFullDrive.SectorsPerTrack)));
                                 partionInfo.MBRValue.LastSector = (byte)((k) % long.Parse(objFullDrive.SectorsPerTrack) + 1);
-                                partionInfo.MBRValue.RelativeSector = ((uint)0);
+                                partionInfo.MBRValue.RelativeSector = 0;
                                 partionInfo.MBRValue.SectorCount = (uint)partionInfo.SectorInPartition + 1;
 
 
@@ -1289,22 +1286,22 @@ namespace WindowsInitiate
                         {
 
 
-                            str1 = objManagnementObject["Antecedent"].ToString();
+                            antecedent = objManagnementObject["Antecedent"].ToString();
 
                             // The Antecedent path ends with text such as Disk #0, Partition #1
                             // followed by a quote, which is exactly 22 characters. The quote is
                             // dropped and the rest is split on the comma.
-                            string[] tempStr =
-                                str1.Substring(str1.Length - 22, str1.Substring(str1.Length - 22).Length - 1).Split(
+                            string[] diskAndPartition =
+                                antecedent.Substring(antecedent.Length - 22, antecedent.Substring(antecedent.Length - 22).Length - 1).Split(
                                     new[] { ',' });
-                            str = objManagnementObject["Dependent"].ToString();
+                            driveName = objManagnementObject["Dependent"].ToString();
 
                             // The Dependent path ends with the drive letter, the colon and a
                             // quote. Dropping the quote leaves a name such as "C:".
-                            str = str.Substring(str.Length - 3, str.Substring(str.Length - 3).Length - 1);
+                            driveName = driveName.Substring(driveName.Length - 3, driveName.Substring(driveName.Length - 3).Length - 1);
 
 
-                            DriveInfo objDriveInfo = new DriveInfo(str);
+                            DriveInfo objDriveInfo = new DriveInfo(driveName);
 
 
 
@@ -1323,8 +1320,8 @@ namespace WindowsInitiate
                             // and dividing each by 512 gives sectors. For example, 1048576 to
                             // 2097152 gives a start of 2048 and a length of 2048 sectors.
                             SetDrivePartitionType(
-                                int.Parse(tempStr[0].Substring(tempStr[0].Length - 1)),
-                                int.Parse(tempStr[1].Substring(tempStr[1].Length - 1)), str, tempFileSystemType,
+                                int.Parse(diskAndPartition[0].Substring(diskAndPartition[0].Length - 1)),
+                                int.Parse(diskAndPartition[1].Substring(diskAndPartition[1].Length - 1)), driveName, tempFileSystemType,
                                 ulong.Parse(
                                     objManagnementObject["StartingAddress"].ToString()) / 512,
                                 (ulong.Parse(objManagnementObject["EndingAddress"].ToString()) / 512 -
@@ -1414,7 +1411,7 @@ namespace WindowsInitiate
                      // The unallocated entry starts _ReduceVal + 1 sectors after the end of the
                      // earlier partition. In the example above it starts at 1000063 + 64 =
                      // 1000127. Partition number 99 and type 99 mark the entry as unallocated.
-                     SetDrivePartitionType(driveNumber, 99, "", (ushort)99,
+                     SetDrivePartitionType(driveNumber, 99, "", 99,
                                             pinfo.StartSector + pinfo.SectorInPartition + _ReduceVal + 1,
                                             pinfo1.StartSector - (pinfo.StartSector + pinfo.SectorInPartition) - (2 * _ReduceVal + 1),
                                             512,
@@ -1432,7 +1429,7 @@ namespace WindowsInitiate
                      // listed.
                      if (totalNumberOfSector - (pinfo.StartSector + pinfo.SectorInPartition) - (2 * _ReduceVal + 1) >= 16384)
                      {
-                         SetDrivePartitionType(driveNumber, 99, "", (ushort)99,
+                         SetDrivePartitionType(driveNumber, 99, "", 99,
                                                pinfo.StartSector + pinfo.SectorInPartition + _ReduceVal + 1,
                                                totalNumberOfSector - (pinfo.StartSector + pinfo.SectorInPartition) - (2 * _ReduceVal + 1),
                                                512,
@@ -1444,7 +1441,7 @@ namespace WindowsInitiate
              {
                  // A drive with no partitions is listed as one unallocated region covering every
                  // sector from 0.
-                 SetDrivePartitionType(driveNumber, 99, "", (ushort)99,
+                 SetDrivePartitionType(driveNumber, 99, "", 99,
                                        0,
                                        totalNumberOfSector,
                                        512,
@@ -1497,7 +1494,7 @@ namespace WindowsInitiate
                 {
                     bool notFound = false;
                     if (((FullDriveInfo)Initiate.AlHardDrives[currentAvailableDrive]).Index != i) continue;
-                    string str = (((FullDriveInfo)Initiate.AlHardDrives[currentAvailableDrive]).Model.TrimStart() + " (" +
+                    string nodeText = (((FullDriveInfo)Initiate.AlHardDrives[currentAvailableDrive]).Model.TrimStart() + " (" +
                                                     ((FullDriveInfo)Initiate.AlHardDrives[currentAvailableDrive])
                                                         .SerialNumber.TrimStart() + ")");
                     // A removable drive whose lower-case model contains any of the listed names
@@ -1512,7 +1509,7 @@ namespace WindowsInitiate
                                     "RemovableMedia" && tempMedia.Contains(camTypes[j]))
                         {
                             _mTree.Nodes[0].Nodes.Add(i.ToString(),
-                                                                    str, (int)Icons.Camcorder, (int)Icons.Camcorder);
+                                                                    nodeText, (int)Icons.Camcorder, (int)Icons.Camcorder);
                             notFound = true;
                             break;
                         }
@@ -1524,10 +1521,10 @@ namespace WindowsInitiate
                         if (GetDriveType(((FullDriveInfo)
                                                   Initiate.AlHardDrives[currentAvailableDrive]).InterfaceType) ==
                                     DevicesType.FloppyDrive)
-                            _mTree.Nodes[0].Nodes.Add(i.ToString(), str,
+                            _mTree.Nodes[0].Nodes.Add(i.ToString(), nodeText,
                                                         (int)Icons.FloppyDrive, (int)Icons.FloppyDrive);
                         else
-                            _mTree.Nodes[0].Nodes.Add(i.ToString(), str, (int)Icons.HardDrive,
+                            _mTree.Nodes[0].Nodes.Add(i.ToString(), nodeText, (int)Icons.HardDrive,
                                                                     (int)Icons.HardDrive);
                     }
                 }
@@ -1536,12 +1533,12 @@ namespace WindowsInitiate
 
         #endregion
 
-        #region GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, long SectorCount)
+        #region GetFileSystemValue(SectorReader objSectorReader, ref string fileSystem, uint RelativeSector, long SectorCount)
 
-        public static void GetFileSystemValue(SectorReader objSectorReader, ref string str, uint RelativeSector, long SectorCount)
+        public static void GetFileSystemValue(SectorReader objSectorReader, ref string fileSystem, uint RelativeSector, long SectorCount)
         {
             // A null result string returns immediately and leaves the value unchanged.
-            if (str == null) return;
+            if (fileSystem == null) return;
             try
             {
                 PartitionInfo partionInfo = new PartitionInfo();
@@ -1576,11 +1573,11 @@ namespace WindowsInitiate
                 }
                 // The detected name is returned in brackets. Any exception during detection gives
                 // "[Unknown]".
-                str = "[" + partionInfo.FileSystem + "]";
+                fileSystem = "[" + partionInfo.FileSystem + "]";
             }
             catch
             {
-                str = "[Unknown]";
+                fileSystem = "[Unknown]";
             }
         }
 
