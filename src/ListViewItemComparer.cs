@@ -23,17 +23,17 @@ namespace WindowsInitiate
             }
         }
 
-        private string _cDateType;
+        private string _columnDataType;
 
         public string ColumnDataType
         {
             get
             {
-                return _cDateType;
+                return _columnDataType;
             }
             set
             {
-                _cDateType = value;
+                _columnDataType = value;
             }
         }
 
@@ -66,7 +66,7 @@ namespace WindowsInitiate
             decimal dec1, dec2;
             DateTime dat1, dat2;
             string string1, string2;
-            switch (_cDateType)
+            switch (_columnDataType)
             {
                 // Numeric and DateTime columns throw if any cell text fails to parse, so every row
                 // in such a column must hold parseable text.

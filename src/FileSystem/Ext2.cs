@@ -71,7 +71,7 @@ namespace WindowsInitiate.FileSystem
 
         public Ext2(SectorReader objSectorReader, int verbose, long offset, ref PartitionInfo pInfo, long PartitionSize)
         {
-            FindFileSystem = !(check_EXT2(objSectorReader, verbose, offset, ref pInfo, PartitionSize) != 0);
+            FindFileSystem = check_EXT2(objSectorReader, verbose, offset, ref pInfo, PartitionSize) == 0;
         }
 
         int check_EXT2(SectorReader objSectorReader, int verbose, long offset, ref PartitionInfo pInfo, long PartitionSize)
@@ -83,7 +83,7 @@ namespace WindowsInitiate.FileSystem
             sb = new ext2_super_block(buff);
             if (test_EXT2(PartitionSize, ref pInfo) != 0)
             {
-                return (1);
+                return 1;
             }
             set_EXT2_info(pInfo, verbose);
             return 0;
