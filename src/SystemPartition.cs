@@ -757,21 +757,21 @@ namespace WindowsInitiate
             switch (fileSystem)
             {
                 case "FAT12":
-                    return 0x01;
+                    return (byte)PartitionType.DOS2FAT;
                 case "Xenix":
                     return 0x02;
                 case "Xenix:usr":
                     return 0x03;
                 case "FAT16":
-                    return 0x04;
+                    return (byte)PartitionType.DOS3FAT;
                 case "DOS-Ext.":
-                    return 0x05;
+                    return (byte)PartitionType.Extended;
                 case "NTFS":
-                    return 0x07;
+                    return (byte)PartitionType.NTFS;
                 case "FAT32":
-                    return 0x0B;
+                    return (byte)PartitionType.DOS32;
                 case "VFAT EXT":
-                    return 0x0f;
+                    return (byte)PartitionType.DOSX13X;
                 case "HPFS":
                     return 0x17;
                 case "Old LINUX":
@@ -799,15 +799,15 @@ namespace WindowsInitiate
         {
 
             if (strFileSystem == "FAT12")
-                return 1;
+                return (byte)PartitionType.DOS2FAT;
             if (strFileSystem == "FAT16")
-                return 14;
+                return (byte)PartitionType.DOSX13;
             if (strFileSystem == "FAT32")
-                return 12;
+                return (byte)PartitionType.DOS32x;
 
 
             if (strFileSystem == "NTFS")
-                return 7;
+                return (byte)PartitionType.NTFS;
             return 255;
         }
 
