@@ -329,7 +329,7 @@ namespace WindowsInitiate
                 if (_currentIndex == -1)
                     return;
 
-                if (e.Node != null) drive = GetDriveIndex(e.Node.Text);
+                if (e.Node != null) drive = GetDrive(e.Node.Text);
                 _tSpdn.Text = "Physical Disk Number";
                 _tSc.Text = "Cylinder";
                 _tSh.Text = "Head";
@@ -374,7 +374,7 @@ namespace WindowsInitiate
         /// </summary>
         private void SetDriveValue(TreeViewEventArgs e)
         {
-            FullDriveInfo drive = GetDriveIndex(e.Node.Text);
+            FullDriveInfo drive = GetDrive(e.Node.Text);
             ParentIndex = drive.Index;
             _currentIndex = drive.Index;
             _driveList.Items.Clear();
@@ -401,7 +401,7 @@ namespace WindowsInitiate
             for (int i = 0; i < _mTree.Nodes[0].Nodes.Count; i++)
             {
                 if (_driveList != null) _driveList.Items.Clear();
-                FullDriveInfo value = GetDriveIndex(_mTree.Nodes[0].Nodes[i].Text);
+                FullDriveInfo value = GetDrive(_mTree.Nodes[0].Nodes[i].Text);
                 ParentIndex = value.Index;
                 foreach (PartitionInfo partition in PartitionList)
                 {

@@ -569,7 +569,7 @@ namespace WindowsInitiate
         /// </summary>
         /// <param name="driveModelNumber">The drive model number.</param>
         /// <returns>FullDriveInfo structure.</returns>
-        public static FullDriveInfo GetDriveIndex(string driveModelNumber)
+        public static FullDriveInfo GetDrive(string driveModelNumber)
         {
             FullDriveInfo FoundDrive = new FullDriveInfo();
 
@@ -596,7 +596,7 @@ namespace WindowsInitiate
             // matches, or -1 if there is none. This requires the tree to have been filled before
             // the call.
             for (int i = 0; i < _mTree.Nodes[0].Nodes.Count; i++)
-                if (GetDriveIndex(_mTree.Nodes[0].Nodes[i].Text).Index == currentDriveNumber) return i;
+                if (GetDrive(_mTree.Nodes[0].Nodes[i].Text).Index == currentDriveNumber) return i;
             return -1;
         }
 
